@@ -57,15 +57,12 @@ namespace Com.Welrivex.Handler.Tests
         }
 
         /// <summary>
-        /// Bottom feed rows (SlLength, CutLength, CapId), SlId from 1, CompentLength 2500.
+        /// Bottom feed rows (SlLength, CutLength, CapId), SlId going on from the stored maximum, CompentLength 2500.
         /// </summary>
         protected static void AddBBmRows(EmDbState state, params (int length, int cut, int capId)[] rows)
         {
             var id = DbManager.BBmOp.GetMaxSlId();
-            foreach (var row in rows)
-            {
-                DbManager.BBmOp.AddList(new[] { new BBmOp { SerialNo = 1, SlId = ++id, SlLength = row.length, CutLength = row.cut, CapId = row.capId, CapCount = 2, CompentLength = 2500, State = (int)state } });
-            }
+            DbManager.BBmOp.AddList(rows.Select(row => new BBmOp { SerialNo = 1, SlId = ++id, SlLength = row.length, CutLength = row.cut, CapId = row.capId, CapCount = 2, CompentLength = 2500, State = (int)state }).ToList());
         }
 
         protected static int[] BBmStates()
