@@ -71,14 +71,14 @@ namespace Com.Welrivex.Db
         /// <summary>
         /// 在一个事务中插入，CreateTime 由数据库填写
         /// </summary>
-        public bool AddList(IEnumerable<BBmOp> list)
+        public bool AddList(IReadOnlyCollection<BBmOp> list)
         {
             using var conn = DbManager.Open();
             using var tran = conn.BeginTransaction();
             var count = conn.Execute($"INSERT INTO {_table} (BatchId, SerialNo, CapId, CapCount, SlId, SlLength, CompentLength, CutLength, LostFlag, State) " +
                 "VALUES (@BatchId, @SerialNo, @CapId, @CapCount, @SlId, @SlLength, @CompentLength, @CutLength, @LostFlag, @State)", list, tran);
             tran.Commit();
-            return count == list.Count();
+            return count == list.Count;
         }
 
         private int GetMax(string column)
