@@ -107,14 +107,13 @@ namespace Com.Welrivex.Handler
                 // partial pick.
                 if (new[] { b1, b2, b3 }.All(x => x == true))
                 {
-                   var b = d.Cap.SetCapRequestAction(true);
+                    // The rows move to picking before the reply is set, and the reply waits on that
+                    // update; a picking pick is the one sent again if the reply fails.
+                   var b = this._repo.UpdateCapIng(capResult.CapId) && d.Cap.SetCapRequestAction(true);
                     if (b)
                     {
-                        // The write time and picking state are recorded only after the reply is
-                        // set.
                         this._lastWriteCapDate = DateTime.Now;
                         d.Cap.CurCapData = capResult.ToString();
-                        this._repo.UpdateCapIng(capResult.CapId);
                         Common.LogHelper.Info($"写入抓取数据内容为：抓取ID:{capResult.CapId} 抓取次数:{capResult.Count} 抓取长度:{capResult.Length} 请求应答:True");
                     }
                 }

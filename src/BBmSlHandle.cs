@@ -201,12 +201,11 @@ namespace Com.Welrivex.Handler
                     SL.WriteSLBmLength(vm.CurBmLength),
                 }.All(x => x))
                 {
-                    if (SL.SetSlRequestAction(true))
+                    // The row moves to feeding before the acknowledgement, which waits on that
+                    // update; a failed acknowledgement leaves the feeding row to be sent again.
+                    if (_repo.UpdateSlIngById(vm.Id) && SL.SetSlRequestAction(true))
                     {
                         _lastWriteSlDate = DateTime.Now;
-                        // The row moves to feeding only after the acknowledgement is written, so a
-                        // failed acknowledgement leaves it to be picked up again.
-                        _repo.UpdateSlIngById(vm.Id);
                         SL.CurSlData = vm.ToString();
                         LogHelper.Info($"写入送料数据内容为：送料ID:{vm.SlId} 原板长度:{vm.CurBmLength} 送料长度:{vm.Length} 组合长度:{vm.CompentLength} 裁剪标志:{vm.CutFlag} 丢弃标志:{vm.LostFlag} 请求应答:True");
                     }

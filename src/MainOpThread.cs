@@ -104,10 +104,13 @@ namespace Com.Welrivex.Handler
                 return;
             }
 
-            // The write result is not checked; the record is marked released (state 1) either way.
-            DeviceManager.Instance.WriteItemValue(WriteItemName, (short)topMainOp.SerialNo);
-            topMainOp.State = 1;
-            DbManager.MainOp.UpdateStateById(topMainOp.Id, topMainOp.State);
+            // The record is marked released (state 1) only when the write succeeds, so a failed
+            // write is tried again on the next pass.
+            if (DeviceManager.Instance.WriteItemValue(WriteItemName, (short)topMainOp.SerialNo))
+            {
+                topMainOp.State = 1;
+                DbManager.MainOp.UpdateStateById(topMainOp.Id, topMainOp.State);
+            }
         }
     }
 }

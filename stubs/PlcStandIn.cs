@@ -12,6 +12,11 @@ namespace Com.Toolkit.Plc
         private static readonly ConcurrentDictionary<string, object> _values = new ConcurrentDictionary<string, object>();
 
         /// <summary>
+        /// While false every write fails, as over a dropped connection.
+        /// </summary>
+        public static bool Connected { get; set; } = true;
+
+        /// <summary>
         /// A node never written reads as the type's default.
         /// </summary>
         public static T Read<T>(string nodeId)
@@ -28,6 +33,10 @@ namespace Com.Toolkit.Plc
         /// </summary>
         public static bool Write(string nodeId, object value)
         {
+            if (!Connected)
+            {
+                return false;
+            }
             _values[nodeId] = value;
             Console.WriteLine($"{nodeId} = {value}");
             return true;

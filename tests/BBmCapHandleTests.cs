@@ -16,6 +16,12 @@ namespace Com.Welrivex.Handler.Tests
             var handle = new BBmCapHandle();
 
             Plc("ns=3;s=\"BBM_CAP\".\"CapRequestFlag\"=true");
+            FailBBmUpdates(true);
+            handle.DoCapRequestProcess(device);
+            Assert.False(device.Cap.CapWriteRequestAction);
+            Assert.Equal(new[] { 3, 3, 2 }, BBmStates());
+
+            FailBBmUpdates(false);
             handle.DoCapRequestProcess(device);
             Assert.Equal((short)1, Node<short>("ns=3;s=\"BBM_CAP\".\"CapId\""));
             Assert.Equal((short)2, Node<short>("ns=3;s=\"BBM_CAP\".\"CapCount\""));

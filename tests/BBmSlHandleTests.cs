@@ -83,7 +83,12 @@ namespace Com.Welrivex.Handler.Tests
             SysParam.SysPosition = EmSysPosition.底玻;
             AddBBmRows(EmDbState.Init, (2500, 530, 1));
             Plc("ns=3;s=\"BBM_SL\".\"SlRequestFlag\"=true");
+            FailBBmUpdates(true);
+            new BBmSlHandle().DoRequestProcess(SL);
+            Assert.False(SL.SlWriteRequestAction);
+            Assert.Equal(new[] { 1 }, BBmStates());
 
+            FailBBmUpdates(false);
             new BBmSlHandle().DoRequestProcess(SL);
 
             Assert.Equal((short)1, Node<short>("ns=3;s=\"BBM_SL\".\"SlId\""));

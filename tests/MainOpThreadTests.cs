@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Com.Toolkit.Plc;
 using Com.Welrivex.Db;
 using Xunit;
 
@@ -35,6 +36,11 @@ namespace Com.Welrivex.Handler.Tests
             Plc(ProducedNode + "=9");
             var pass = new MainOpPass();
 
+            PlcStandIn.Connected = false;
+            pass.Run();
+            Assert.Equal(2, DbManager.MainOp.GetByState(0).Count);
+
+            PlcStandIn.Connected = true;
             pass.Run();
             pass.Run();
 

@@ -27,6 +27,8 @@ namespace Com.Welrivex.Handler.Tests
             DbManager.Init(builder.ConnectionString);
             using var conn = DbManager.Open();
             conn.Execute("TRUNCATE BBmOp; TRUNCATE TBmOp; TRUNCATE MainOp; TRUNCATE Batch;");
+            FailBBmUpdates(false);
+            PlcStandIn.Connected = true;
             foreach (var tag in new[] { "SlRequestFlag", "SlFinishFlag", "SlCapRequsetFlag", "SLCapFinishFlag", "CapRequestFlag", "CapFinishFlag",
                 "SlRequestAction", "SlFinishAction", "SlCapRequestAction", "CapRequestAction", "CapFinishAction" })
             {
@@ -63,6 +65,15 @@ namespace Com.Welrivex.Handler.Tests
         {
             var id = DbManager.BBmOp.GetMaxSlId();
             DbManager.BBmOp.AddList(rows.Select(row => new BBmOp { SerialNo = 1, SlId = ++id, SlLength = row.length, CutLength = row.cut, CapId = row.capId, CapCount = 2, CompentLength = 2500, State = (int)state }).ToList());
+        }
+
+        /// <summary>
+        /// While on, every update of a BBmOp row fails, as on a dropped database connection.
+        /// </summary>
+        protected static void FailBBmUpdates(bool fail)
+        {
+            using var conn = DbManager.Open();
+            conn.Execute(fail ? "CREATE TRIGGER FailBBmUpdate BEFORE UPDATE ON BBmOp FOR EACH ROW SIGNAL SQLSTATE '45000' SET MESSAGE_TEXT = 'update refused'" : "DROP TRIGGER IF EXISTS FailBBmUpdate");
         }
 
         protected static int[] BBmStates()
