@@ -17,7 +17,7 @@ namespace Com.Welrivex.Handler
         public static readonly double WriteInterval = 5;
         public BBmOpThread(BmBaseDevice device)
         {
-            d = device;
+            _device = device;
             this._slHandle = new BBmSlHandle();
             _capHandle = new BBmCapHandle();
             _totalProdCountNodeId = PlcItemMainHelper.DB_QtyItemList.Find(x => x.ItemName.Equals("MAIN_DBQTY_P01"))?.NodeId;
@@ -27,7 +27,7 @@ namespace Com.Welrivex.Handler
         private readonly string _totalProdCountNodeId;
         BBmSlHandle _slHandle;
         BBmCapHandle _capHandle;
-        private BmBaseDevice d;
+        private BmBaseDevice _device;
 
         /// <summary>
         /// One polling pass. Counts are read first, and the pass is skipped if the read fails. The
@@ -37,7 +37,7 @@ namespace Com.Welrivex.Handler
         {
             try
             {
-                if (!setProdCount(d))
+                if (!setProdCount(_device))
                 {
                     return;
                 }
@@ -63,10 +63,10 @@ namespace Com.Welrivex.Handler
             {
                 if (!_slHandle.HaveNotFinishTask())
                 {
-                    d.SL.CurSlLog = "未开始生产任务";
+                    _device.SL.CurSlLog = "未开始生产任务";
                     return;
                 }
-                d.SL.CurSlLog = "已暂停下发新的任务，正在处理已下发的任务中.......";
+                _device.SL.CurSlLog = "已暂停下发新的任务，正在处理已下发的任务中.......";
             }
             // Only Model2 is tied to a database batch; other modes run without batch checks.
             if (SysParam.SysRunModel == EmSysRunModel.Model2)
@@ -77,28 +77,28 @@ namespace Com.Welrivex.Handler
                     return;
                 }
             }
-            var count = getProdCount(d);
+            var count = getProdCount(_device);
             // Data is created before the start check, so the plan is ready while the parameters
             // are still being set.
             _slHandle.CreateSlData(count);
-            if (!d.IsCanStartTask())
+            if (!_device.IsCanStartTask())
             {
-                d.SL.CurSlLog = "初始参数未设置完成，正在初始化参数设置中....";
-                d.SetCmParam();
+                _device.SL.CurSlLog = "初始参数未设置完成，正在初始化参数设置中....";
+                _device.SetCmParam();
                 return;
             }
-            d.SL.CurSlLog = "";
+            _device.SL.CurSlLog = "";
             // Finish is handled before request, so a finished feed frees its row before the next
             // one is chosen.
-            this._slHandle.DoSlFinishProcess(d.SL);
-            this._slHandle.DoRequestProcess(d.SL);
-            this._slHandle.DoSlCapRequest(d.SL);
-            this._slHandle.DoSlCapFinish(d.SL);
-            if (d.Cap != null)
+            this._slHandle.DoSlFinishProcess(_device.SL);
+            this._slHandle.DoRequestProcess(_device.SL);
+            this._slHandle.DoSlCapRequest(_device.SL);
+            this._slHandle.DoSlCapFinish(_device.SL);
+            if (_device.Cap != null)
             {
-                d.Cap.CurCapLog = "";
-                this._capHandle.DoCapFinishProcess(d);
-                this._capHandle.DoCapRequestProcess(d);
+                _device.Cap.CurCapLog = "";
+                this._capHandle.DoCapFinishProcess(_device);
+                this._capHandle.DoCapRequestProcess(_device);
             }
         }
 
@@ -108,10 +108,10 @@ namespace Com.Welrivex.Handler
         /// </summary>
         private bool DoVaild(Batch b)
         {
-            d.SL.CurSlLog = "";
+            _device.SL.CurSlLog = "";
             if (b == null)
             {
-                d.SL.CurSlLog = "当前没有创建待生产的订单任务";
+                _device.SL.CurSlLog = "当前没有创建待生产的订单任务";
                 return false;
             }
             SysParam.ProductLength = b.ProductLength;
@@ -136,22 +136,22 @@ namespace Com.Welrivex.Handler
             }
             if (!isNeedAssign)
             {
-                d.SL.CurSlLog = "当前生产任务不需要开启当前支线";
+                _device.SL.CurSlLog = "当前生产任务不需要开启当前支线";
                 return false;
             }
             if (b.State == Convert.ToInt32(EmBatchState.Plan))
             {
-                d.SL.CurSlLog = "当前生产任务还未开始生产";
+                _device.SL.CurSlLog = "当前生产任务还未开始生产";
                 return false;
             }
             else if (b.State == Convert.ToInt32(EmBatchState.Complete))
             {
-                d.SL.CurSlLog = "当前生产任务已生产完成";
+                _device.SL.CurSlLog = "当前生产任务已生产完成";
                 return true;
             }
             else if (b.State != Convert.ToInt32(EmBatchState.ProdIng))
             {
-                d.SL.CurSlLog = "当前生产任务状态未处于生产中";
+                _device.SL.CurSlLog = "当前生产任务状态未处于生产中";
                 return false;
             }
             return true;
@@ -160,17 +160,17 @@ namespace Com.Welrivex.Handler
         /// <summary>
         /// 获取可以生产的数量
         /// </summary>
-        /// <param name="d">设备对象</param>
+        /// <param name="device">设备对象</param>
         /// <returns></returns>
-        private int getProdCount(BmBaseDevice d)
+        private int getProdCount(BmBaseDevice device)
         {
             if (SysParam.SysRunModel == EmSysRunModel.Model2)
             {
-                if (d.ProdProductQty >= d.TotalProductQty)
+                if (device.ProdProductQty >= device.TotalProductQty)
                 {
-                    return d.TotalProductQty;
+                    return device.TotalProductQty;
                 }
-                return d.ProdProductQty;
+                return device.ProdProductQty;
             }
             return Int32.MaxValue;
         }
@@ -197,7 +197,7 @@ namespace Com.Welrivex.Handler
             }
             catch (Exception ex)
             {
-                d.SL.CurSlLog = "读取生产数量异常，" + ex.Message;
+                _device.SL.CurSlLog = "读取生产数量异常，" + ex.Message;
                 return false;
             }
         }
