@@ -46,8 +46,7 @@ namespace Com.Welrivex.Handler
 
                     // The reply stays unset when the update fails, so the flag is handled again on
                     // the next poll.
-                    var r = _repo.UpdateCapFinish(capFinishResult.CapId);
-                    if (r)
+                    if (_repo.UpdateCapFinish(capFinishResult.CapId))
                     {
                         d.Cap.SetCapFinishAction(true);
                     }
@@ -97,7 +96,7 @@ namespace Com.Welrivex.Handler
                 }
                 if (!capResult.VaildSuccess(out string msg))
                 {
-                    d.Cap.CurCapLog = ("底玻镁板支线线程，" + msg);
+                    d.Cap.CurCapLog = "底玻镁板支线线程，" + msg;
                     return;
                 }
                 var b1 = d.Cap.WriteCapId(capResult.CapId);
@@ -105,12 +104,11 @@ namespace Com.Welrivex.Handler
                 var b3 = d.Cap.WriteCapLength(capResult.Length);
                 // The reply is set only when all three writes succeed, so the PLC never takes a
                 // partial pick.
-                if (new[] { b1, b2, b3 }.All(x => x == true))
+                if (new[] { b1, b2, b3 }.All(x => x))
                 {
                     // The rows move to picking before the reply is set, and the reply waits on that
                     // update; a picking pick is the one sent again if the reply fails.
-                   var b = this._repo.UpdateCapIng(capResult.CapId) && d.Cap.SetCapRequestAction(true);
-                    if (b)
+                    if (this._repo.UpdateCapIng(capResult.CapId) && d.Cap.SetCapRequestAction(true))
                     {
                         this._lastWriteCapDate = DateTime.Now;
                         d.Cap.CurCapData = capResult.ToString();
@@ -125,7 +123,7 @@ namespace Com.Welrivex.Handler
             }
             catch (Exception ex)
             {
-                d.Cap.CurCapLog = ("底玻镁板支线，抓取请求处理异常，" + ex.Message);
+                d.Cap.CurCapLog = "底玻镁板支线，抓取请求处理异常，" + ex.Message;
             }
         }
     }

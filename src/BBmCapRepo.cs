@@ -37,8 +37,7 @@ namespace Com.Welrivex.Handler
                 // resend.
                 if (capIDs.Count > 1)
                 {
-                    string msg = $"已收到抓取请求数据，但存在多条capId不同,状态为抓取中的数据，请确认其中是否有已抓取完成的数据。";
-                    DeviceManager.Instance.BBm.Cap.CurCapLog = msg;
+                    DeviceManager.Instance.BBm.Cap.CurCapLog = "已收到抓取请求数据，但存在多条capId不同,状态为抓取中的数据，请确认其中是否有已抓取完成的数据。";
                     return null;
                 }
             }
@@ -48,8 +47,7 @@ namespace Com.Welrivex.Handler
             // later.
             if (!allList.All(x => x.State >= Convert.ToInt32(EmDbState.Sfinish)))
             {
-                string msg = $"已收到抓取请求数据，但capId:{first.CapId}的板料为全部送料完成。";
-                DeviceManager.Instance.BBm.Cap.CurCapLog = msg;
+                DeviceManager.Instance.BBm.Cap.CurCapLog = $"已收到抓取请求数据，但capId:{first.CapId}的板料为全部送料完成。";
                 return null;
             }
             return new WriteCapVm
@@ -76,8 +74,7 @@ namespace Com.Welrivex.Handler
             var capIDs = cIngList.Select(x => x.CapId).Distinct().ToList();
             if (capIDs.Count > 1)
             {
-                string msg = $"已收到抓取完成标志，但存在多条capId不同,状态为抓取中的数据，请确认其中是否有已抓取完成的数据。";
-                DeviceManager.Instance.BBm.Cap.CurCapLog = msg;
+                DeviceManager.Instance.BBm.Cap.CurCapLog = "已收到抓取完成标志，但存在多条capId不同,状态为抓取中的数据，请确认其中是否有已抓取完成的数据。";
                 return null;
             }
             var first = cIngList.First();

@@ -193,8 +193,8 @@ namespace Com.Welrivex.Handler
                 if (new bool[]
                 {
                     SL.WriteSlId(vm.SlId),
-                    SL.WriteSlLength((float)vm.Length),
-                    SL.WriteSlComponetLength((float)vm.CompentLength),
+                    SL.WriteSlLength(vm.Length),
+                    SL.WriteSlComponetLength(vm.CompentLength),
                     SL.WriteSlCutFlag(vm.CutFlag),
                     SL.WriteSlLostFlag(vm.LostFlag),
                     SL.WriteSLLostSuperFlag(vm.LostSuperFlag),

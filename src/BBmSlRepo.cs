@@ -74,8 +74,7 @@ namespace Com.Welrivex.Handler
                 }
                 else
                 {
-                    string msg = $"已收到送料请求，但存在多条送料中的数据，请确认其中是否有已经完成送料的数据";
-                    DeviceManager.Instance.BBm.SL.CurSlLog = msg;
+                    DeviceManager.Instance.BBm.SL.CurSlLog = "已收到送料请求，但存在多条送料中的数据，请确认其中是否有已经完成送料的数据";
                     return null;
                 }
             }
@@ -100,8 +99,7 @@ namespace Com.Welrivex.Handler
             }
             if (ingList.Count > 1)
             {
-                string msg = $"已收到送料完成标志，但存在多条送料中的数据，请确认其中是否有已经完成送料的数据";
-                DeviceManager.Instance.BBm.SL.CurSlLog = msg;
+                DeviceManager.Instance.BBm.SL.CurSlLog = "已收到送料完成标志，但存在多条送料中的数据，请确认其中是否有已经完成送料的数据";
                 return null;
             }
             var first = ingList.First();
@@ -187,14 +185,13 @@ namespace Com.Welrivex.Handler
                         dataList.Add(entity);
                     }
                 }
-                var b = op.AddList(dataList);
-                if (b)
+                if (op.AddList(dataList))
                 {
                     SysParam.BBmRemainLength = cutResult.RemianBmmLength;
                 }
                 else
                 {
-                    throw new Exception($"生成底玻镁板送料数据失败");
+                    throw new Exception("生成底玻镁板送料数据失败");
                 }
             }
             catch (Exception ex)

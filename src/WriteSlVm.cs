@@ -42,7 +42,7 @@ namespace Com.Welrivex.Handler
         {
             get
             {
-                if (LostFlag == false)
+                if (!LostFlag)
                 {
                     return false;
                 }              
