@@ -58,28 +58,28 @@ namespace Com.Welrivex.Handler
                 return;
             }
 
-            var DbQty = DeviceManager.Instance.ReadItemValue<short>(_haveProdCountNodeId);
-            if (DbQty <= 0)
+            var dbQty = DeviceManager.Instance.ReadItemValue<short>(_haveProdCountNodeId);
+            if (dbQty <= 0)
             {
                 return;
             }
 
             // One record per PLC count value; a count equal to the top serial number means the
             // board is already recorded.
-            if (DbManager.MainOp.GetTopSerialNo() == DbQty)
+            if (DbManager.MainOp.GetTopSerialNo() == dbQty)
             {
                 return;
             }
 
-            var mainOp = new Db.MainOp()
+            var mainOp = new MainOp()
             {
-                SerialNo = DbQty,
+                SerialNo = dbQty,
                 BatchId = 1, 
                 State = 0,
                 CreateTime = DateTime.Now,
             };
 
-            DbManager.MainOp.AddList(new List<Db.MainOp>() { mainOp });
+            DbManager.MainOp.AddList(new List<MainOp>() { mainOp });
         }
 
         private void DoWriteTopSerialNo()
