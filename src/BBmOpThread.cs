@@ -12,7 +12,7 @@ namespace Com.Welrivex.Handler
     public class BBmOpThread : SyncSimpleProcess<object>
     {
         /// <summary>
-        /// Seconds between pick writes while the earlier reply is still set.
+        /// Seconds between feed or pick writes while the earlier reply is still set.
         /// </summary>
         public static readonly double WriteInterval = 5;
         public BBmOpThread(BmBaseDevice device)

@@ -40,9 +40,9 @@ namespace Com.Welrivex.Handler
         /// 现在Bm_SlInfoVm的CapBatchId属性没在用
         /// 这个Batch 是否关联Db.Bm_SlInfoVm的Id
         /// </summary>
-        /// <param name="id"></param>
+        /// <param name="ids"></param>
         /// <returns></returns>
-        bool UpdateInitById(List<long> id);
+        bool UpdateInitById(List<long> ids);
 
         /// <summary>
         /// Moves a row from waiting-for-feed to feeding; called only after the PLC acknowledged the

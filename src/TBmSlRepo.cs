@@ -47,12 +47,12 @@ namespace Com.Welrivex.Handler
         public List<WriteSlVm> GetSlVmByWaitCap()
         {
             int state = Convert.ToInt32(EmDbState.Wcinit);
-            var cIngList = DbManager.TBmOp.GetByState(state);
-            if (cIngList == null)
+            var waitCapList = DbManager.TBmOp.GetByState(state);
+            if (waitCapList == null)
             {
                 return null;
             }
-            return cIngList.OrderBy(x => x.Id).Select(x => WriteSlVm.CreateByDb(x)).ToList();
+            return waitCapList.OrderBy(x => x.Id).Select(x => WriteSlVm.CreateByDb(x)).ToList();
         }
 
         public WriteSlVm GetSlVmByInit()
