@@ -45,8 +45,8 @@ namespace Com.Welrivex.Handler
         bool UpdateInitById(List<long> ids);
 
         /// <summary>
-        /// Moves a row from waiting-for-feed to feeding; called only after the PLC acknowledged the
-        /// written feed data.
+        /// Moves a row from waiting-for-feed to feeding; called after the feed data is written, and
+        /// the request reply is set only when this returns true.
         /// </summary>
         bool UpdateSlIngById(long id);
 
